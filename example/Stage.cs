@@ -96,9 +96,9 @@ static class Stage
         }
     }
 
-    static (GameObject cart, GameObject telo, GameObject left, GameObject right) Cart()
+    static (GameObject cart, GameObject telo, GameObject left, GameObject right) Cart(float x = 0, float y = 0)
     {
-        GameObject cart = Make("Velik");
+        GameObject cart = Make("Velik", null, x, y);
         GameObject telo = Box("telo", cart, 0, 0);
         telo.AddComponent<Rigidbody2D>();
         telo.AddComponent<AudioSource>();
@@ -201,7 +201,7 @@ static class Stage
     static void Uny()
     {
         Camera camera = MainCamera(-1, 5);
-        var (cart, telo, left, right) = Cart();
+        var (cart, telo, left, right) = Cart(6, 4);
         GameObject canvas = Make("Canvas");
         Text log = Label("log", canvas);
         PlayerController player = telo.AddComponent<PlayerController>();
@@ -220,19 +220,19 @@ static class Stage
         game.log = log;
         Press("load_lev1", canvas).onClick.AddListener(game.load_lev1);
 
-        GameObject rotator = Box("Rotator", null, 4, -4);
+        GameObject rotator = Box("Rotator", null, 10, 0);
         rotator.AddComponent<Rigidbody2D>();
         rotator.AddComponent<Rotate>();
-        GameObject sound = Box("zvukoncol", null, 4, 4);
+        GameObject sound = Box("zvukoncol", null, 10, 8);
         sound.AddComponent<AudioSource>().clip = Clip("udar");
         sound.AddComponent<zvukoncol>();
-        GameObject trigger = Box("zvukontrig", null, 3, 4);
+        GameObject trigger = Box("zvukontrig", null, 9, 8);
         trigger.AddComponent<AudioSource>().clip = Clip("zvon");
         trigger.AddComponent<zvukontrig>();
-        Box("lev1", null, 6, 0);
-        GameObject mesh = Make("MeshS", null, -6, -4);
+        Box("lev1", null, 12, 4);
+        GameObject mesh = Make("MeshS");
         mesh.AddComponent<MeshRenderS>();
         mesh.AddComponent<ThisM>();
-        Box("rateus", null, 5, 3).AddComponent<rateus>();
+        Box("rateus", null, 11, 7).AddComponent<rateus>();
     }
 }
