@@ -48,6 +48,7 @@ public class EditorTests
             .Concat(new[] { "mouse " + At(4, -2), "down 0", "frames", "key delete", "frames", "up 0", "frames" })
             .Concat(new[] { "click 0 " + At(-4, 4), "click 0 " + At(4, 0) }).Concat(Drag(2, 2, 1, 1)).Concat(SaveAs("edited")).ToArray());
         Assert.Equal(new[] { new Vector2(1, 1), new Vector2(8, 3), new Vector2(6, -2), new Vector2(2, -2) }, Points("edited"));
+        Assert.Equal(new Vector3(1, 1, 0), Get<LineRenderer>("Mesh_0").GetPosition(4));
     }
 
     [Fact]

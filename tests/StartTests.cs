@@ -10,7 +10,7 @@ public class StartTests
     [Fact]
     public void ConcaveOutlineOfFivePointsMakesThreeTrianglesOverItsVertices()
     {
-        var outline = new List<Vector3> { new Vector3(0, 0), new Vector3(4, 0), new Vector3(4, 4), new Vector3(2, 1), new Vector3(0, 4) };
+        var outline = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(4, 0, 0), new Vector3(4, 4, 0), new Vector3(2, 1, 0), new Vector3(0, 4, 0) };
         Mesh mesh = Poly2Mesh.CreateMesh(new Poly2Mesh.Polygon { outside = outline });
         Assert.Equal(outline, mesh.vertices);
         Assert.Equal(9, mesh.triangles.Length);
