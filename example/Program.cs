@@ -69,7 +69,7 @@ public static class Host
                 case "key": Input.keysDown.Add(w[1]); break;
                 case "touch":
                     Input.touch = w[1] == "none" ? null : new Touch { phase = Enum.Parse<TouchPhase>(w[1]), position = new Vector2(F(w[2]), F(w[3])) };
-                    if (Input.touch != null) Input.mousePosition = new Vector3(F(w[2]), F(w[3]), 0);
+                    if (Input.touch is Touch touch) Input.mousePosition = touch.position;
                     break;
                 case "button":
                     Button button = Find(w[1]).GetComponent<Button>();
@@ -108,8 +108,8 @@ public static class Host
     }
 
     /// <summary>The active object of that name, else any.</summary>
-    static GameObject Find(string name) =>
-        Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy) ?? Engine.objects.First(o => o.name == name);
+    public static GameObject Find(string name) =>
+        Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy) ?? Engine.objects.FirstOrDefault(o => o.name == name);
 
     static string Show(GameObject o)
     {

@@ -20,6 +20,10 @@ public class EditorTests
     static string[] Drag(float x, float y, float toX, float toY) =>
         new[] { "mouse " + At(x, y), "down 0", "frames", "mouse " + At(toX, toY), "frames", "up 0", "frames" };
 
+    /// <summary>Delete pressed while the left button holds what is at that point.</summary>
+    static string[] DeleteHeld(float x, float y) =>
+        new[] { "mouse " + At(x, y), "down 0", "frames", "key delete", "frames", "up 0", "frames" };
+
     [Fact]
     public void ClicksDrawAnOutlineThatSaveAsWrites()
     {
@@ -45,7 +49,7 @@ public class EditorTests
     {
         Fresh();
         Start("", new[] { "scene Edit" }.Concat(Square).Concat(Drag(6, 2, 8, 3)).Append("click 0 " + At(4, -2))
-            .Concat(new[] { "mouse " + At(4, -2), "down 0", "frames", "key delete", "frames", "up 0", "frames" })
+            .Concat(DeleteHeld(4, -2))
             .Concat(new[] { "click 0 " + At(-4, 4), "click 0 " + At(4, 0) }).Concat(Drag(2, 2, 1, 1)).Concat(SaveAs("edited")).ToArray());
         Assert.Equal(new[] { new Vector2(1, 1), new Vector2(8, 3), new Vector2(6, -2), new Vector2(2, -2) }, Points("edited"));
         Assert.Equal(new Vector3(1, 1, 0), Get<LineRenderer>("Mesh_0").GetPosition(4));
@@ -56,7 +60,7 @@ public class EditorTests
     {
         Fresh();
         Start("", new[] { "scene Edit" }.Concat(Square)
-            .Concat(new[] { "mouse " + At(2, 2), "down 0", "frames", "key delete", "frames", "up 0", "frames" }).ToArray());
+            .Concat(DeleteHeld(2, 2)).ToArray());
         Assert.True(Obj("del_panel").activeSelf);
         Assert.Equal(5, Get<LineRenderer>("Mesh_0").positionCount);
         Run("button del_no", "frames");
@@ -74,7 +78,7 @@ public class EditorTests
             "button btn_insert_po", "button PO_b3", "click 0 " + At(-4, 2), "click 1 " + At(0, 4) }
             .Concat(Drag(2, 2, 3, 3))
             .Concat(new[] { "mouse " + At(-4, 2), "down 0", "frames", "axis Horizontal 1", "frames 4", "axis Horizontal 0", "up 0", "frames" })
-            .Concat(new[] { "mouse " + At(-2, -2), "down 0", "frames", "key delete", "frames", "up 0", "frames" })
+            .Concat(DeleteHeld(-2, -2))
             .Concat(SaveAs("objects")).Append("scene Edit objects").ToArray());
         Assert.Equal(new Vector3(3, 3, 0), GameObject.FindGameObjectWithTag("appl").transform.position);
         Assert.Single(GameObject.FindGameObjectsWithTag("appl"));

@@ -7,7 +7,8 @@ using static Play;
 /// <summary>The game, scene lev2: jobs G1 to G10 and the rules they rest on.</summary>
 public class GameTests
 {
-    static readonly string[] Finish = { "axis Horizontal 1", "frames 2", "axis Horizontal 0", "trigger telo VInoplanetos", "frames",
+    /// <summary>Level 1 opened and played to the end: both aliens, then the portal.</summary>
+    static readonly string[] Finish = { "scene lev2 lev1", "axis Horizontal 1", "frames 2", "axis Horizontal 0", "trigger telo VInoplanetos", "frames",
         "trigger telo VInoplanetos", "frames", "trigger telo portal", "frames" };
 
     static void Times(string times) =>
@@ -79,7 +80,7 @@ public class GameTests
     public void FinishShowsTheTimeMarksTheLevelAndKeepsItLocallyAndOnTheServer()
     {
         Fresh();
-        string output = Start("", new[] { "scene lev2 lev1" }.Concat(Finish).ToArray());
+        string output = Start("", Finish);
         Assert.Contains("[ads] show interstitial", output);
         Assert.StartsWith("Your time: ", Text("yourtime"));
         Assert.Equal(RigidbodyType2D.Static, Get<Rigidbody2D>("telo").bodyType);
@@ -95,7 +96,7 @@ public class GameTests
     public void BestTimeTabsListTheServersTimesAndAreRemembered()
     {
         Fresh();
-        Start("", new[] { "scene lev2 lev1" }.Concat(Finish).ToArray());
+        Start("", Finish);
         Run("button bt_myc", "frames");
         Assert.Equal(1, Settings().bt_type);
         Assert.Contains(Engine.objects, o => o.name == "BestTimeItem(Clone)" && o.GetComponent<Image>().color.a == 0.3f);
@@ -105,7 +106,7 @@ public class GameTests
         Assert.Equal("Sorry! No Internet...", Text("bt_loading"));
         Assert.Equal(2, Settings().bt_type);
         Online(true);
-        string output = Run(new[] { "scene lev2 lev1" }.Concat(Finish).ToArray());
+        string output = Run(Finish);
         Assert.Contains("get_by_allc=1", output);
     }
 
@@ -114,14 +115,14 @@ public class GameTests
     {
         Fresh();
         Times("{\"bt\":1}");
-        string output = Start("", new[] { "scene lev2 lev1" }.Concat(Finish).ToArray());
+        string output = Start("", Finish);
         Assert.Equal(2, Level("lev1").besttimes.Length);
         Assert.Equal(1f, Level("lev1").besttimes[0].bt);
         Assert.DoesNotContain("btime=", output);
 
         string twenty = string.Join(",", Enumerable.Repeat("{\"bt\":754300000}", 20));
         Times(twenty);
-        output = Run(new[] { "scene lev2 lev1" }.Concat(Finish).ToArray());
+        output = Run(Finish);
         float[] times = Level("lev1").besttimes.Select(b => b.bt).ToArray();
         Assert.Equal(20, times.Length);
         Assert.True(times[0] < 754300000 && times.Skip(1).All(t => t == 754300000));
@@ -164,7 +165,7 @@ public class GameTests
     public void AgainReloadsTheLevelAndBackOpensTheHub()
     {
         Fresh();
-        Start("", new[] { "scene lev2 lev1" }.Concat(Finish).ToArray());
+        Start("", Finish);
         Run("button btn_again", "frames 2");
         Assert.Equal(2, GameObject.FindGameObjectsWithTag("appl").Length);
         Run("button btn_back2", "frames 2");
@@ -177,7 +178,7 @@ public class GameTests
     {
         Fresh();
         Times("{\"bt\":1}");
-        Start("--platform Android", new[] { "scene lev2 lev1" }.Concat(Finish).ToArray());
+        Start("--platform Android", Finish);
         Assert.NotNull(Settings(Persistent));
         LevelData saved = JsonUtility.FromJson<LevelData>(System.IO.File.ReadAllText(Persistent + "/StreamingAssets/Levels/lev1.levj"));
         Assert.Single(saved.besttimes);

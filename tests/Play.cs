@@ -71,9 +71,7 @@ static class Play
         return client.PostAsync("http://game-backend.example/velik/user.php", new FormUrlEncodedContent(fields)).Result.Content.ReadAsStringAsync().Result;
     }
 
-    /// <summary>The active object of that name, else any.</summary>
-    public static GameObject Obj(string name) =>
-        Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy) ?? Engine.objects.FirstOrDefault(o => o.name == name);
+    public static GameObject Obj(string name) => Host.Find(name);
 
     public static T Get<T>(string name) => Obj(name).GetComponent<T>();
 
