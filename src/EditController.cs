@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using System.IO;
+using System.Linq;
 
 public class EditController : MonoBehaviour
 {
@@ -265,7 +266,7 @@ public class EditController : MonoBehaviour
 		{
 			Destroy(mls[i]);
 		}
-		mls = GameObject.FindGameObjectsWithTag("PO");
+		mls = GameObject.FindGameObjectsWithTag("PO").Concat(GameObject.FindGameObjectsWithTag("exit")).ToArray();
 		for (int i = 0; i < mls.Length; i++)
 		{
 			Destroy(mls[i]);
@@ -584,7 +585,7 @@ public class EditController : MonoBehaviour
 		line.SetPositions(tmpv3.ToArray());
 
 		del_points();
-		for (int i = 0; i < pointsList.Count; i++)
+		for (int i = 0; i < pointsList.Count - 1; i++)
 		{
 			GameObject krug = Instantiate(tochka, new Vector3(pointsList[i].x, pointsList[i].y, -1), Quaternion.identity);
 			krug.name = "Tochka_" + i;
@@ -608,7 +609,7 @@ public class EditController : MonoBehaviour
 		line.SetPositions(tmpv3.ToArray());
 
 		del_points();
-		for (int i = 0; i < pointsList.Count; i++)
+		for (int i = 0; i < pointsList.Count - 1; i++)
 		{
 			GameObject krug = Instantiate(tochka, new Vector3(pointsList[i].x, pointsList[i].y, -1), Quaternion.identity);
 			krug.name = "Tochka_" + i;
@@ -749,7 +750,7 @@ public class EditController : MonoBehaviour
 			Debug.Log(tmppo);
 		}
 
-		exitss = GameObject.FindGameObjectsWithTag("PO");
+		exitss = GameObject.FindGameObjectsWithTag("PO").Concat(exitss).ToArray();
 		objData.po = new LevelDPO[exitss.Length];
 		if (exitss.Length > 0)
 		{
@@ -1009,8 +1010,7 @@ public class EditController : MonoBehaviour
 		}
 
 		// The camera moves against the mouse movement in world space, so the point under the
-		// cursor stays put while panning. st_x and st_y are reset every frame to avoid counting
-		// the same movement twice.
+		// cursor stays put while panning.
 		if (Input.GetMouseButton(2))
 		{
 			Vector3 p = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -1018,8 +1018,6 @@ public class EditController : MonoBehaviour
 			float newx = p.x - st_x;
 			float newy = p.y - st_y;
 			maincamera.transform.position = new Vector3(maincamera.transform.position.x - newx, maincamera.transform.position.y - newy, maincamera.transform.position.z);
-			st_x = p.x;
-			st_y = p.y;
 		}
 
 		if (Input.GetMouseButton(0))

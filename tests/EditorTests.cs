@@ -48,9 +48,9 @@ public class EditorTests
     public void HandlesMoveInsertAndDeleteVertices()
     {
         Fresh();
-        Start("", new[] { "scene Edit" }.Concat(Square).Concat(Drag(6, 2, 8, 3)).Append("click 0 " + At(4, -2))
-            .Concat(DeleteHeld(4, -2))
-            .Concat(new[] { "click 0 " + At(-4, 4), "click 0 " + At(4, 0) }).Concat(Drag(2, 2, 1, 1)).Concat(SaveAs("edited")).ToArray());
+        Start("", new[] { "scene Edit" }.Concat(Square).Concat(Drag(6, 2, 8, 3)).Append("click 0 " + At(4, -2)).Concat(Drag(2, 2, 1, 1))
+            .Concat(DeleteHeld(4, -2)).Concat(DeleteHeld(1, 1))
+            .Concat(new[] { "click 0 " + At(-4, 4), "click 0 " + At(4, 0) }).Concat(SaveAs("edited")).ToArray());
         Assert.Equal(new[] { new Vector2(1, 1), new Vector2(8, 3), new Vector2(6, -2), new Vector2(2, -2) }, Points("edited"));
         Assert.Equal(new Vector3(1, 1, 0), Get<LineRenderer>("Mesh_0").GetPosition(4));
     }
@@ -92,7 +92,7 @@ public class EditorTests
     {
         Fresh();
         Start("", new[] { "scene Edit" }.Concat(Square).Concat(Drag(0, 0, 1, -1))
-            .Concat(new[] { "mouse " + At(1, 0), "down 2", "frames", "mouse " + At(0, 0), "frames", "up 2", "frames" })
+            .Concat(new[] { "mouse " + At(1, 0), "down 2", "frames", "mouse " + At(0, 0), "frames 2", "up 2", "frames" })
             .Concat(new[] { "axis Mouse ScrollWheel -0.1", "frames 2", "axis Mouse ScrollWheel 0" }).ToArray());
         Assert.Equal(new Vector3(1, -1, 0), GameObject.FindGameObjectWithTag("Start").transform.position);
         Assert.Equal(new Vector3(1, 0, -10), Obj("Main Camera").transform.position);
@@ -107,6 +107,10 @@ public class EditorTests
         Fresh();
         Start("", "scene Edit", "button btn_save", "frames");
         Assert.True(Obj("save_as_panel").activeSelf);
+        Run("scene Edit start", "button btn_save", "frames");
+        Assert.Contains(Level("start").po, p => p.name == "exit" && p.x1 == -10);
+        Run("button btn_new", "frames");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("exit"));
         Run("scene Edit lev1", "button btn_new", "frames");
         Assert.Empty(GameObject.FindGameObjectsWithTag("appl"));
         Assert.Empty(GameObject.FindGameObjectsWithTag("NMesh"));
