@@ -90,6 +90,10 @@ public static class Host
                     Engine.Send(Find(w[1]), "OnCollisionEnter2D", new Collision2D { gameObject = Find(w[2]), relativeVelocity = speed });
                     Engine.Send(Find(w[2]), "OnCollisionEnter2D", new Collision2D { gameObject = Find(w[1]), relativeVelocity = speed });
                     break;
+                case "move":
+                    Transform moved = Find(w[1]).transform;
+                    moved.position = new Vector3(F(w[2]), F(w[3]), moved.position.z);
+                    break;
                 case "show":
                     foreach (GameObject o in Engine.objects.Where(o => w.Length < 2 || o.name == string.Join(" ", w[1..])).ToList())
                         Console.WriteLine(Show(o));

@@ -628,6 +628,7 @@ public class GameInGame : MonoBehaviour {
                 print("NE RAVNI!! " + uset.dui + " - " + dui);
                 uset = new UserSettings();
                 uset.id = 0;
+                uset.dui = dui;
                 uset.name = "Player";
                 uset.bt_type = 0;
                 uset.st_x = 0;
@@ -650,6 +651,7 @@ public class GameInGame : MonoBehaviour {
             print("Net faila!!! " + filePath);
             uset = new UserSettings();
             uset.id = 0;
+            uset.dui = dui;
             uset.name = "Player";
             uset.bt_type = 0;
             uset.st_x = 0;
@@ -729,6 +731,8 @@ public class GameInGame : MonoBehaviour {
             uset.bt_type = 0;
             save_settings();
         }
+        bt_loading.enabled = false;
+        bt_scroll.SetActive(true);
         GameObject fs = GameObject.FindGameObjectWithTag("BestTimeList");
         fs.GetComponent<BestTimesLocalShow>().update_list(ld.besttimes, ttt);
     }

@@ -114,11 +114,14 @@ namespace UnityEngine
             set => localPosition = parent == null ? value : value - parent.position;
         }
 
+        /// <summary>The world angles: in 2D the parent's z angle adds to the object's own.</summary>
         public Vector3 eulerAngles
         {
-            get => euler;
-            set => euler = new Vector3(Wrap(value.x), Wrap(value.y), Wrap(value.z));
+            get => new Vector3(euler.x, euler.y, Wrap(euler.z + ParentZ));
+            set => euler = new Vector3(Wrap(value.x), Wrap(value.y), Wrap(value.z - ParentZ));
         }
+
+        float ParentZ => parent == null ? 0 : parent.eulerAngles.z;
 
         static float Wrap(float a) => (a % 360 + 360) % 360;
 

@@ -20,18 +20,22 @@ public class GameTests
     public void HubWidensTheViewShowsTheLevelPanelAndSavesTheCartAtTheExit()
     {
         Fresh();
+        Online(false);
         Start("");
         Assert.Equal(1.5f, CameraSize);
-        Obj("telo").transform.position = new Vector3(64, 1, 0);
-        Run("frames");
+        Run("move telo 64 1", "frames");
         Assert.Equal(13f, CameraSize);
         Assert.Equal(0.6f, Obj("lev_panel").transform.localScale.x, 3);
         Run("collide telo exit", "frames 140");
         Assert.False(Engine.quit);
         Assert.Contains("[quit]", Run("frames 20"));
         Assert.Equal(64f, Settings().st_x);
-        Start("");
+        UserSettings turned = Settings();
+        turned.angle = 30;
+        Write("options.opt", JsonUtility.ToJson(turned));
+        Start("", "collide telo exit", "frames 140");
         Assert.Equal(64f, Obj("Velik").transform.position.x);
+        Assert.Equal(30f, Settings().angle);
     }
 
     [Fact]
@@ -105,9 +109,10 @@ public class GameTests
         Run("button bt_all", "frames");
         Assert.Equal("Sorry! No Internet...", Text("bt_loading"));
         Assert.Equal(2, Settings().bt_type);
-        Online(true);
         string output = Run(Finish);
         Assert.Contains("get_by_allc=1", output);
+        Assert.DoesNotContain("cannot run", Run("button bt_local", "frames"));
+        Assert.True(Obj("bt_scroll").activeSelf);
     }
 
     [Fact]
@@ -133,8 +138,15 @@ public class GameTests
     [Fact]
     public void PlayerSettingsAreResetForAnotherDeviceRegisteredAndRenamed()
     {
+        const string other = "{\"id\":5,\"dui\":\"other\",\"lvlst\":[],\"name\":\"Old\",\"bt_type\":1,\"kod\":12345}";
         Fresh();
-        Write("options.opt", "{\"id\":5,\"dui\":\"other\",\"lvlst\":[],\"name\":\"Old\",\"bt_type\":1,\"kod\":12345}");
+        Online(false);
+        Write("options.opt", other);
+        Start("", Finish);
+        Start("", "collide telo exit", "frames 140");
+        Assert.Equal(1, Settings().lvlst[0].t);
+        Online(true);
+        Write("options.opt", other);
         Start("");
         UserSettings settings = Settings();
         Assert.Equal(Device, settings.dui);

@@ -16,8 +16,7 @@ public class PrototypeTests
         Assert.Equal(RigidbodyType2D.Dynamic, Wheel.bodyType);
         Assert.Equal(-100f, Wheel.angularVelocity);
         Assert.Equal(-100f, Get<Rigidbody2D>("koleso_l").angularVelocity);
-        Obj("telo").transform.position = new Vector3(9, 4, 0);
-        Run("frames");
+        Run("move telo 9 4", "frames");
         Assert.Equal(8f, Get<Camera>("Main Camera").orthographicSize);
         Run("up 0", "button restart", "frames 2");
         Assert.Equal(RigidbodyType2D.Static, Wheel.bodyType);
@@ -49,8 +48,7 @@ public class PrototypeTests
     {
         Fresh();
         Start("", "scene uny");
-        Obj("telo").transform.position = new Vector3(-3, 2, 5);
-        Run("frames");
+        Run("move telo -3 2", "frames");
         Assert.Equal(new Vector3(-3, 2, -1), Obj("Main Camera").transform.position);
         Assert.Equal(150f, Get<Rigidbody2D>("Rotator").angularVelocity);
     }
