@@ -125,7 +125,7 @@ namespace UnityEngine
 
         static float Wrap(float a) => (a % 360 + 360) % 360;
 
-        public Quaternion rotation { get => Quaternion.Euler(euler.x, euler.y, euler.z); set => eulerAngles = value.euler; }
+        public Quaternion rotation { set => eulerAngles = value.euler; }
 
         public void SetParent(Transform newParent)
         {
