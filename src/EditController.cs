@@ -159,7 +159,7 @@ public class EditController : MonoBehaviour
 			form.AddField(postss[0], postss[1]);
 		}
 		Debug.Log("POST: " + post);
-		UnityWebRequest www = UnityWebRequest.Post("http://levels.example/velik/" + url + ".php", form);
+		using UnityWebRequest www = UnityWebRequest.Post("http://levels.example/velik/" + url + ".php", form);
 		yield return www.SendWebRequest();
 
 		if (www.isNetworkError || www.isHttpError)
@@ -256,6 +256,7 @@ public class EditController : MonoBehaviour
 
 	void make_new_lvl()
 	{
+		DeSelcet_mesh();
 		GameObject[] krugs = GameObject.FindGameObjectsWithTag("NMesh");
 		for (int i = 0; i < krugs.Length; i++)
 		{
@@ -793,6 +794,8 @@ public class EditController : MonoBehaviour
 	void DeSelcet_mesh()
 	{
 		mesh_cur = string.Empty;
+		tmpGO = null;
+		kol_line = 0;
 		del_lines();
 		del_points();
 	}
@@ -921,11 +924,15 @@ public class EditController : MonoBehaviour
 
 		}
 
-		// Each scroll step changes the ortho size by one whole unit. Line and handle widths are
-		// then rescaled, and the rest of the frame's input is skipped.
+		// Each scroll step changes the ortho size by one whole unit, and zooming in stops once it
+		// is 1 or less. Line and handle widths are then rescaled, and the rest of the frame's
+		// input is skipped.
 		if (Input.GetAxis("Mouse ScrollWheel") > 0f)
 		{
-			maincamera.GetComponent<Camera>().orthographicSize--;
+			if (maincamera.GetComponent<Camera>().orthographicSize > 1)
+			{
+				maincamera.GetComponent<Camera>().orthographicSize--;
+			}
 			update_line_width();
 			return;
 		}
@@ -975,14 +982,15 @@ public class EditController : MonoBehaviour
 
 			}
 			// A right click while drawing closes the outline by appending the first clicked point
-			// (fmp) again. With two or fewer positions after closing, the shape is thrown away.
+			// (fmp) again. With three or fewer positions after closing (two vertices or fewer), the
+			// shape is thrown away.
 			if (kol_line > 0)
 			{
 				pointsList.Add(fmp);
 				line.positionCount = pointsList.Count;
 				line.SetPosition(kol_line, pointsList[kol_line]);
 
-				if (line.positionCount > 2)
+				if (line.positionCount > 3)
 				{
 					add_line();
 				}
@@ -1211,13 +1219,14 @@ public class EditController : MonoBehaviour
 				{
 					Destroy(allc[i]);
 				}
-				// Starts a new outline. It is named "Mesh_" plus the current NMesh count, so names
-				// can repeat after a mesh has been deleted.
+				// Starts a new outline. It is named "Mesh_" plus the current NMesh count, or the next
+				// number that no outline has, so names stay apart after a mesh has been deleted.
 				conv_type = 0;
 				fmp = p;
 				tmpGO = new GameObject();
 				GameObject[] alll = GameObject.FindGameObjectsWithTag("NMesh");
 				int kk = alll.Length;
+				while (GameObject.Find("Mesh_" + kk) != null) { kk++; }
 
 				tmpGO.tag = "NMesh";
 				tmpGO.name = "Mesh_" + kk;

@@ -14,7 +14,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private string url;
         private WWWForm form;
@@ -46,5 +46,8 @@ namespace UnityEngine.Networking
             }
             return new UnityWebRequestAsyncOperation { isDone = true };
         }
+
+        /// <summary>The client and its response are released in SendWebRequest; here nothing native is held.</summary>
+        public void Dispose() { }
     }
 }

@@ -30,7 +30,8 @@ namespace UnityEngine
             return (T)(Object)copy;
         }
 
-        public static void Destroy(Object obj) => Engine.destroyQueue.Add(obj);
+        /// <summary>Destroy(null) does nothing, as in Unity.</summary>
+        public static void Destroy(Object obj) { if (obj != null) Engine.destroyQueue.Add(obj); }
 
         internal Object Copy() => (Object)MemberwiseClone();
     }

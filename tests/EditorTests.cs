@@ -59,8 +59,9 @@ public class EditorTests
     public void DeleteOnTheFirstVertexOpensTheDeletePanel()
     {
         Fresh();
-        Start("", new[] { "scene Edit" }.Concat(Square)
-            .Concat(DeleteHeld(2, 2)).ToArray());
+        Start("", new[] { "scene Edit" }.Concat(Square).Concat(new[] { "click 0 " + At(-4, 4), "key delete", "frames", "button del_yes", "frames" }).ToArray());
+        Assert.Single(GameObject.FindGameObjectsWithTag("NMesh"));
+        Run(new[] { "click 0 " + At(4, 0) }.Concat(DeleteHeld(2, 2)).ToArray());
         Assert.True(Obj("del_panel").activeSelf);
         Assert.Equal(5, Get<LineRenderer>("Mesh_0").positionCount);
         Run("button del_no", "frames");
@@ -120,6 +121,11 @@ public class EditorTests
         Assert.Equal("lev1", Scenes.getParam("lvl"));
         Assert.Equal(3, GameObject.FindGameObjectsWithTag("appl").Length);
         Assert.NotNull(GameObject.FindGameObjectWithTag("GameController"));
+        Run(new[] { "scene Edit", "click 0 " + At(-4, 4), "button btn_new", "frames" }.Concat(Square).ToArray());
+        Assert.Equal(5, Get<LineRenderer>("Mesh_0").positionCount);
+        Run("button btn_new", "frames");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("krug"));
+        Assert.Empty(GameObject.FindGameObjectsWithTag("LineM"));
     }
 
     [Fact]
