@@ -47,10 +47,11 @@ public class MeshRenderS : MonoBehaviour
     public void ChangeVert(int i, Vector3 v3)
     {
         // mesh.vertices returns a copy, so the array is edited and then assigned back, and i must
-        // be 0 to 3.
+        // be 0 to 3. v3 is the handle's world position, so the object's position is taken off it,
+        // as OnMouseDown added it when it placed the handle.
         Vector3[] vert_array = mf.mesh.vertices;
         Debug.Log("MF: " + i + " X:" + v3.x + " Y:" + v3.y);
-        vert_array[i] = v3;
+        vert_array[i] = v3 - gameObject.transform.position;
         mf.mesh.vertices = vert_array;
         mf.mesh.RecalculateBounds();
         mf.mesh.RecalculateNormals();

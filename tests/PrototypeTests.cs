@@ -75,6 +75,8 @@ public class PrototypeTests
         Assert.Equal(new Vector3(6, 1, 0), Get<MeshFilter>("MeshS").mesh.vertices[1], new VectorComparer());
         Run("click 0 60 60");
         Assert.Empty(GameObject.FindGameObjectsWithTag("krug"));
+        Run("move MeshS 1 0", "click 0 100 60", "mouse 460 120", "down 0", "frames", "mouse 520 180", "frames", "up 0", "frames");
+        Assert.Equal(new Vector3(7, 2, 0), Get<MeshFilter>("MeshS").mesh.vertices[1], new VectorComparer());
     }
 
     [Fact]
