@@ -117,8 +117,8 @@ public class GameInGame : MonoBehaviour {
             folderPath = Application.dataPath;
         }
 
-        //Если запуск с андроида создаем
-        if (Application.platform == RuntimePlatform.Android)
+        //Если запуск с андроида или айфона создаем
+        if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
             string folderPath1 = folderPath + "/StreamingAssets/";
 
@@ -412,10 +412,10 @@ public class GameInGame : MonoBehaviour {
     {
         string filePath = folderPath + "/StreamingAssets/Levels/" + namelev + ".levj";
 
-        if (File.Exists(filePath) || (Application.platform == RuntimePlatform.Android))
+        if (File.Exists(filePath) || (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer))
             {
                 string fileData;
-                if (Application.platform == RuntimePlatform.Android && !File.Exists(filePath))
+                if ((Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) && !File.Exists(filePath))
                 {
                     BetterStreamingAssets.Initialize();
                     fileData = BetterStreamingAssets.ReadAllText("/Levels/" + namelev +".levj");
@@ -426,7 +426,7 @@ public class GameInGame : MonoBehaviour {
                 }
                 ld = JsonUtility.FromJson<LevelData>(fileData);
 
-                if (Application.platform == RuntimePlatform.Android && !File.Exists(filePath))
+                if ((Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) && !File.Exists(filePath))
                 {
                     ld.besttimes = new LevelDBestTimes[0];
                 }
@@ -544,7 +544,7 @@ public class GameInGame : MonoBehaviour {
 
         Debug.Log("POST: " + post);
 
-        UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post("http://game-backend.example/velik/" + url + ".php", form);
+        using UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post("http://game-backend.example/velik/" + url + ".php", form);
         yield return www.SendWebRequest();
         if (www.isNetworkError || www.isHttpError)
         {
@@ -787,7 +787,7 @@ public class GameInGame : MonoBehaviour {
     {
         if (lvl == "start")
         {
-            uset.sel_lev1 = lev_sel_con.transform.localPosition.y;
+            uset.sel_lev1 = lev_sel_con.transform.position.y;
             print("LEV SEL CON: " + lev_sel_con.transform.position.y);
             uset.st_x = telo.transform.position.x;
             uset.st_y = telo.transform.position.y;

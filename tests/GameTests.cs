@@ -195,5 +195,8 @@ public class GameTests
         LevelData saved = JsonUtility.FromJson<LevelData>(System.IO.File.ReadAllText(Persistent + "/StreamingAssets/Levels/lev1.levj"));
         Assert.Single(saved.besttimes);
         Assert.NotEqual(1f, saved.besttimes[0].bt);
+        Fresh();
+        Start("--platform IPhonePlayer", Finish);
+        Assert.Equal(1, Settings(Persistent).lvlst[0].t);
     }
 }
