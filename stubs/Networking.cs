@@ -47,7 +47,7 @@ namespace UnityEngine.Networking
             return new UnityWebRequestAsyncOperation { isDone = true };
         }
 
-        /// <summary>The client and its response are released in SendWebRequest; here nothing native is held.</summary>
+        /// <summary>The HttpClient is released in SendWebRequest; here nothing native is held.</summary>
         public void Dispose() { }
     }
 }
