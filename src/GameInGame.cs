@@ -84,7 +84,7 @@ public class GameInGame : MonoBehaviour {
     float start_velik = 0;
     float start_velik_y = 0;
 
-    float ttt;
+    float game_time;
     private long start_time;
 
     public AudioClip au1;
@@ -214,13 +214,13 @@ public class GameInGame : MonoBehaviour {
 
     string lvltime(float rtime)
     {
-        float homre1 = Mathf.Floor(rtime / 100000f);
-        float homre2 = Mathf.Floor(rtime / 10000000f);
+        float total_hun = Mathf.Floor(rtime / 100000f);
+        float total_sec = Mathf.Floor(rtime / 10000000f);
 
-        float hun = homre1 - homre2 * 100f;
+        float hun = total_hun - total_sec * 100f;
 
-        float minutes = Mathf.Floor(homre2 / 60f);
-        float sec = homre2 - minutes * 60f;
+        float minutes = Mathf.Floor(total_sec / 60f);
+        float sec = total_sec - minutes * 60f;
 
         string seconds = string.Empty;
         string mins = string.Empty;
@@ -330,18 +330,18 @@ public class GameInGame : MonoBehaviour {
             rb_telo.bodyType = RigidbodyType2D.Static;
 
             interstitial.Show();
-            ttt = DateTime.Now.Ticks - start_time;
+            game_time = DateTime.Now.Ticks - start_time;
             string strtime = lvltime(DateTime.Now.Ticks - start_time);
             play = 0;
             besttime_panel.SetActive(true);
             VperNaz2.SetActive(false);
             yourtime.text = "Your time: " + strtime;
 
-            int ptt;
-            int.TryParse(lvl.Substring(3),out ptt);
-            uset.lvlst[ptt - 1].t = 1;
+            int lvl_num;
+            int.TryParse(lvl.Substring(3),out lvl_num);
+            uset.lvlst[lvl_num - 1].t = 1;
             save_settings();
-            ld.besttimes = get_best(ld.besttimes, ttt);
+            ld.besttimes = get_best(ld.besttimes, game_time);
             if (uset.bt_type == 0)
             {
                 btf_local();
@@ -442,33 +442,33 @@ public class GameInGame : MonoBehaviour {
                     ino1.name = "VInoplanetos";
                 }
 
-                List<List<Vector2>> polyss1 = new List<List<Vector2>>();
+                List<List<Vector2>> polys = new List<List<Vector2>>();
                 for (int u = 0; u < ld.polys.Length; u++)
                 {
-                    List<Vector2> xx = new List<Vector2>();
+                    List<Vector2> points = new List<Vector2>();
                     for (int i = 0; i < ld.polys[u].polyspositions.Length; i++)
                     {
-                        xx.Add(new Vector2(ld.polys[u].polyspositions[i].x1, ld.polys[u].polyspositions[i].y1));
+                        points.Add(new Vector2(ld.polys[u].polyspositions[i].x1, ld.polys[u].polyspositions[i].y1));
                     }
-                    if (xx.Count > 2)
-                        polyss1.Add(xx);
+                    if (points.Count > 2)
+                        polys.Add(points);
                 }
 
-                for (int u = 0; u < polyss1.Count; u++)
+                for (int u = 0; u < polys.Count; u++)
                 {
-                    GameObject end = new GameObject();
-                    PolygonCollider2D pc = end.AddComponent<PolygonCollider2D>();
-                    pc.SetPath(0, polyss1[u].ToArray());
+                    GameObject ground = new GameObject();
+                    PolygonCollider2D pc = ground.AddComponent<PolygonCollider2D>();
+                    pc.SetPath(0, polys[u].ToArray());
                     pc.sharedMaterial = mat_gr;
-                    Create_mesh(end, polyss1[u]);
+                    Create_mesh(ground, polys[u]);
                 }
 
                 //PO
                 for (int i = 0; i < ld.po.Length; i++)
                 {
-                    GameObject fs = Resources.Load<GameObject>("PO/" + ld.po[i].name);
-                    GameObject rr = Instantiate(fs, new Vector3(ld.po[i].x1, ld.po[i].y1, 0), Quaternion.Euler(0.0f, 0.0f, ld.po[i].angle));
-                    rr.name = ld.po[i].name;
+                    GameObject prefab = Resources.Load<GameObject>("PO/" + ld.po[i].name);
+                    GameObject po = Instantiate(prefab, new Vector3(ld.po[i].x1, ld.po[i].y1, 0), Quaternion.Euler(0.0f, 0.0f, ld.po[i].angle));
+                    po.name = ld.po[i].name;
                 }
                 if (namelev == "lev10")
                 {
@@ -487,14 +487,13 @@ public class GameInGame : MonoBehaviour {
     }
     void lev10_kod(int  kod)
     {
-        int pp = kod;
-        pp = Math.Abs(pp);
+        int pp = Math.Abs(kod);
 
         int dlina = pp.ToString().Length;
-        int[] pro = new int[dlina];
+        int[] digits = new int[dlina];
         for (int i = 0; i < dlina; i++)
         {
-            pro[i] = pp % 10;
+            digits[i] = pp % 10;
             pp = pp / 10;
         }
         GameObject[] chasi = new GameObject[5];
@@ -509,8 +508,8 @@ public class GameInGame : MonoBehaviour {
             {
                 Vector3 pos = chasi[i].transform.position;
                 Destroy(chasi[i]);
-                GameObject fs = Resources.Load<GameObject>("PO/b" + pro[i]);
-                Instantiate(fs, pos, Quaternion.identity);
+                GameObject prefab = Resources.Load<GameObject>("PO/b" + digits[i]);
+                Instantiate(prefab, pos, Quaternion.identity);
             }
         }
     }
@@ -538,8 +537,8 @@ public class GameInGame : MonoBehaviour {
         for (int i = 0; i < posts.Length; i++)
         {
             Debug.Log("POSTS_" + i + " " + posts[i]);
-            string[] ppp = posts[i].Split('=');
-            form.AddField(ppp[0], Uri.UnescapeDataString(ppp[1]));
+            string[] pair = posts[i].Split('=');
+            form.AddField(pair[0], Uri.UnescapeDataString(pair[1]));
         }
 
         Debug.Log("POST: " + post);
@@ -566,13 +565,13 @@ public class GameInGame : MonoBehaviour {
 
             if (type == "get_kod" && answer.Length == 5)
             {
-                int aaa;
-                int.TryParse(answer, out aaa);
-                uset.kod = aaa;
+                int kod;
+                int.TryParse(answer, out kod);
+                uset.kod = kod;
                 save_settings();
                 if (lvl == "lev10")
                 {
-                    lev10_kod(aaa);
+                    lev10_kod(kod);
                 }
             }
             if (type == "get_bt_allc")
@@ -580,30 +579,28 @@ public class GameInGame : MonoBehaviour {
                 bt_loading.enabled = false;
                 bt_scroll.SetActive(true);
 
-                LevelDWWWBTs lbt = new LevelDWWWBTs();
-                lbt = JsonUtility.FromJson<LevelDWWWBTs>(answer);
-                GameObject fs = GameObject.FindGameObjectWithTag("BestTimeList");
-                fs.GetComponent<BestTimesLocalShow>().update_list_all(lbt, uset.id);
+                LevelDWWWBTs lbt = JsonUtility.FromJson<LevelDWWWBTs>(answer);
+                GameObject list = GameObject.FindGameObjectWithTag("BestTimeList");
+                list.GetComponent<BestTimesLocalShow>().update_list_all(lbt, uset.id);
             }
             if (type == "get_bt_myc")
             {
                 bt_loading.enabled = false;
                 bt_scroll.SetActive(true);
 
-                LevelDWWWBTs lbt = new LevelDWWWBTs();
-                lbt = JsonUtility.FromJson<LevelDWWWBTs>(answer);
-                GameObject fs = GameObject.FindGameObjectWithTag("BestTimeList");
-                fs.GetComponent<BestTimesLocalShow>().update_list_all(lbt, uset.id);
+                LevelDWWWBTs lbt = JsonUtility.FromJson<LevelDWWWBTs>(answer);
+                GameObject list = GameObject.FindGameObjectWithTag("BestTimeList");
+                list.GetComponent<BestTimesLocalShow>().update_list_all(lbt, uset.id);
 
             }
             if (type == "user")
             {
-                string[] atot = answer.Split('|');
+                string[] parts = answer.Split('|');
 
-                int oth;
-                int.TryParse(atot[0], out oth);
-                uset.id = oth;
-                uset.name = atot[1];
+                int id;
+                int.TryParse(parts[0], out id);
+                uset.id = id;
+                uset.name = parts[1];
                 uset.dui = dui;
                 save_settings();
             }
@@ -637,13 +634,13 @@ public class GameInGame : MonoBehaviour {
                 uset.sel_lev1 = 0;
                 uset.last_lvl = 30;
                 uset.kod = 0;
-                LevelStat[] lvlsss = new LevelStat[30];
+                LevelStat[] lvlst = new LevelStat[30];
                 for(int i = 0;i< 30; i++)
                 {
-                    lvlsss[i] = new LevelStat();
-                    lvlsss[i].t = 0;
+                    lvlst[i] = new LevelStat();
+                    lvlst[i].t = 0;
                 }
-                uset.lvlst = lvlsss;
+                uset.lvlst = lvlst;
             }
         }
         else
@@ -660,13 +657,13 @@ public class GameInGame : MonoBehaviour {
             uset.sel_lev1 = 0;
             uset.kod = 0;
             uset.last_lvl = 30;
-            LevelStat[] lvlsss = new LevelStat[30];
+            LevelStat[] lvlst = new LevelStat[30];
             for (int i = 0; i < 30; i++)
             {
-                lvlsss[i] = new LevelStat();
-                lvlsss[i].t = 0;
+                lvlst[i] = new LevelStat();
+                lvlst[i].t = 0;
             }
-            uset.lvlst = lvlsss;
+            uset.lvlst = lvlst;
             save_settings();
         }
 
@@ -694,7 +691,7 @@ public class GameInGame : MonoBehaviour {
         string adUnitId = "YOUR_AD_UNIT_ID";
 
         interstitial = new GoogleMobileAds.Api.InterstitialAd(adUnitId);
-        GoogleMobileAds.Api.AdRequest request = new GoogleMobileAds.Api.AdRequest.Builder().Build(); ;
+        GoogleMobileAds.Api.AdRequest request = new GoogleMobileAds.Api.AdRequest.Builder().Build();
         interstitial.LoadAd(request);
     }
 
@@ -733,8 +730,8 @@ public class GameInGame : MonoBehaviour {
         }
         bt_loading.enabled = false;
         bt_scroll.SetActive(true);
-        GameObject fs = GameObject.FindGameObjectWithTag("BestTimeList");
-        fs.GetComponent<BestTimesLocalShow>().update_list(ld.besttimes, ttt);
+        GameObject list = GameObject.FindGameObjectWithTag("BestTimeList");
+        list.GetComponent<BestTimesLocalShow>().update_list(ld.besttimes, game_time);
     }
     void btf_myc()
     {
@@ -800,17 +797,17 @@ public class GameInGame : MonoBehaviour {
     {
         if (lvl == "start")
         {
-            float startstart = Mathf.Abs(telo.transform.position.x - start_velik);
-            float lindist = 1.5f + (startstart / 2);
+            float dist = Mathf.Abs(telo.transform.position.x - start_velik);
+            float lindist = 1.5f + (dist / 2);
             if (lindist > 13)
                 lindist = 13;
             main_camera.GetComponent<Camera>().orthographicSize = lindist;
 
-            float ppp1 = Mathf.Abs(telo.transform.position.x - 70);
-            if (ppp1 < 15)
+            float panel_dist = Mathf.Abs(telo.transform.position.x - 70);
+            if (panel_dist < 15)
             {
-                float ppp2 = (15 - ppp1) / 15;
-                lev_panel.transform.localScale = new Vector3(ppp2, 1, 1);
+                float panel_scale = (15 - panel_dist) / 15;
+                lev_panel.transform.localScale = new Vector3(panel_scale, 1, 1);
             }
             else
             {
@@ -887,8 +884,8 @@ public class GameInGame : MonoBehaviour {
 
             if (endgame == 0)
             {
-                string yy = lvltime(DateTime.Now.Ticks - start_time);
-                time_text.text = yy;
+                string strtime = lvltime(DateTime.Now.Ticks - start_time);
+                time_text.text = strtime;
 
             }
             else
@@ -905,27 +902,27 @@ public class GameInGame : MonoBehaviour {
             }
 
             //Игрок
-            float dens1 = rb_telo.angularVelocity;
-            if (m > 0) { dens1 += telo_velocity; }
-            if (m < 0) { dens1 -= telo_velocity; }
-            if (dens1 > max_telo_velocity) { dens1 = max_telo_velocity; }
-            if (dens1 < -max_telo_velocity) {dens1 = -max_telo_velocity; }
-            rb_telo.angularVelocity = dens1;
+            float angvel = rb_telo.angularVelocity;
+            if (m > 0) { angvel += telo_velocity; }
+            if (m < 0) { angvel -= telo_velocity; }
+            if (angvel > max_telo_velocity) { angvel = max_telo_velocity; }
+            if (angvel < -max_telo_velocity) {angvel = -max_telo_velocity; }
+            rb_telo.angularVelocity = angvel;
 
 
 
             //Правое левое
-            dens1 = rb_kr.angularVelocity;
-            dens1 -= m * kv1;
-            if (dens1 > max_kol_velocity) { dens1 = max_kol_velocity; }
-            if (dens1 < -max_kol_velocity) { dens1 = -max_kol_velocity; }
-            rb_kr.angularVelocity = dens1;
+            angvel = rb_kr.angularVelocity;
+            angvel -= m * kv1;
+            if (angvel > max_kol_velocity) { angvel = max_kol_velocity; }
+            if (angvel < -max_kol_velocity) { angvel = -max_kol_velocity; }
+            rb_kr.angularVelocity = angvel;
 
-            dens1 = rb_kl.angularVelocity;
-            dens1 -= m * kv1;
-            if (dens1 > max_kol_velocity) { dens1 = max_kol_velocity; }
-            if (dens1 < -max_kol_velocity) { dens1 = -max_kol_velocity; }
-            rb_kl.angularVelocity = dens1;
+            angvel = rb_kl.angularVelocity;
+            angvel -= m * kv1;
+            if (angvel > max_kol_velocity) { angvel = max_kol_velocity; }
+            if (angvel < -max_kol_velocity) { angvel = -max_kol_velocity; }
+            rb_kl.angularVelocity = angvel;
         }
 
     }
