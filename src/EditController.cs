@@ -149,14 +149,14 @@ public class EditController : MonoBehaviour
 	IEnumerator Upload(string type, string post, string url)
 	{
 		WWWForm form = new WWWForm();
-		// Each pair must contain '='. A piece without one makes postss[1] go out of range.
+		// Each pair must contain '='. A piece without one makes pair[1] go out of range.
 		string[] posts = post.Split(new string[] { "&" }, System.StringSplitOptions.None);
 		for (int i = 0; i < posts.Length; i++)
 		{
 			Debug.Log("POSTS_" + i + " " + posts[i]);
-			string[] postss = posts[i].Split(new string[] { "=" }, System.StringSplitOptions.None);
+			string[] pair = posts[i].Split(new string[] { "=" }, System.StringSplitOptions.None);
 
-			form.AddField(postss[0], postss[1]);
+			form.AddField(pair[0], pair[1]);
 		}
 		Debug.Log("POST: " + post);
 		using UnityWebRequest www = UnityWebRequest.Post("http://levels.example/velik/" + url + ".php", form);
@@ -191,18 +191,18 @@ public class EditController : MonoBehaviour
 				{
 					for (int i = 1; i < data.Length; i++)
 					{
-						string[] yld = data[i].Split(new string[] { "|" }, System.StringSplitOptions.None);
+						string[] entry = data[i].Split(new string[] { "|" }, System.StringSplitOptions.None);
 
 						string levelsDir = Application.dataPath + "/StreamingAssets/Levels/";
-						string pth2 = levelsDir + yld[0] + ".levj";
+						string pth2 = levelsDir + entry[0] + ".levj";
 						// Server-supplied names are kept only if the resulting path stays inside
 						// the Levels folder, so names with ".." or rooted paths are skipped.
 						if (!IsInsideFolder(levelsDir, pth2))
 						{
-							Debug.Log("Skip level: " + yld[0]);
+							Debug.Log("Skip level: " + entry[0]);
 							continue;
 						}
-						File.WriteAllText(pth2, yld[1]);
+						File.WriteAllText(pth2, entry[1]);
 					}
 
 				}
@@ -257,10 +257,10 @@ public class EditController : MonoBehaviour
 	void make_new_lvl()
 	{
 		DeSelcet_mesh();
-		GameObject[] krugs = GameObject.FindGameObjectsWithTag("NMesh");
-		for (int i = 0; i < krugs.Length; i++)
+		GameObject[] meshes = GameObject.FindGameObjectsWithTag("NMesh");
+		for (int i = 0; i < meshes.Length; i++)
 		{
-			Destroy(krugs[i]);
+			Destroy(meshes[i]);
 		}
 		GameObject[] mls = GameObject.FindGameObjectsWithTag("appl");
 		for (int i = 0; i < mls.Length; i++)
@@ -421,10 +421,10 @@ public class EditController : MonoBehaviour
 
 			for (int i = 0; i < jsonData.po.Length; i++)
 			{
-				GameObject tmps = Resources.Load<GameObject>("PO/" + jsonData.po[i].name);
-				GameObject tmps2 = Instantiate(tmps, new Vector3(jsonData.po[i].x1, jsonData.po[i].y1, 0), Quaternion.Euler(0, 0, jsonData.po[i].angle));
+				GameObject prefab = Resources.Load<GameObject>("PO/" + jsonData.po[i].name);
+				GameObject po = Instantiate(prefab, new Vector3(jsonData.po[i].x1, jsonData.po[i].y1, 0), Quaternion.Euler(0, 0, jsonData.po[i].angle));
 				lvl_hash = lvl_hash + jsonData.po[i].x1 + jsonData.po[i].y1;
-				tmps2.name = jsonData.po[i].name;
+				po.name = jsonData.po[i].name;
 			}
 
 			Debug.Log("Zagrujeni s JSON: " + lvl_hash);
@@ -560,9 +560,9 @@ public class EditController : MonoBehaviour
 				float newangle = 0;
 				float.TryParse(dds[3], out newangle);
 
-				GameObject tmps = Resources.Load<GameObject>("PO/" + dds[0]);
-				GameObject tmps2 = Instantiate(tmps, new Vector3(newinopix, newinopiy, 0), Quaternion.Euler(0, 0, newangle));
-				tmps2.name = dds[0];
+				GameObject prefab = Resources.Load<GameObject>("PO/" + dds[0]);
+				GameObject po = Instantiate(prefab, new Vector3(newinopix, newinopiy, 0), Quaternion.Euler(0, 0, newangle));
+				po.name = dds[0];
 			}
 
 		}
@@ -628,23 +628,22 @@ public class EditController : MonoBehaviour
 	void add_line()
 	{
 		del_lines();
-		LineRenderer linar = line;
-		int lvct = linar.positionCount;
+		int lvct = line.positionCount;
 		for (int i = 1; i < lvct; i++)
 		{
-			float x = (linar.GetPosition(i).x + linar.GetPosition(i - 1).x) / 2;
-			float y = (linar.GetPosition(i).y + linar.GetPosition(i - 1).y) / 2;
+			float x = (line.GetPosition(i).x + line.GetPosition(i - 1).x) / 2;
+			float y = (line.GetPosition(i).y + line.GetPosition(i - 1).y) / 2;
 
 
 			GameObject tmpline = Instantiate(linem, new Vector3(x, y, 0), Quaternion.identity);
-			float newlinel = Mathf.Sqrt((linar.GetPosition(i).x - linar.GetPosition(i - 1).x) * (linar.GetPosition(i).x - linar.GetPosition(i - 1).x) +
-			(linar.GetPosition(i).y - linar.GetPosition(i - 1).y) * (linar.GetPosition(i).y - linar.GetPosition(i - 1).y));
+			float newlinel = Mathf.Sqrt((line.GetPosition(i).x - line.GetPosition(i - 1).x) * (line.GetPosition(i).x - line.GetPosition(i - 1).x) +
+			(line.GetPosition(i).y - line.GetPosition(i - 1).y) * (line.GetPosition(i).y - line.GetPosition(i - 1).y));
 
 			tmpline.transform.localScale = new Vector3(0.1f, newlinel, 0);
 
 			// Atan of dy/dx is enough here, since a line segment looks the same when turned by 180
 			// degrees. A vertical segment divides by zero and gives ±90 degrees.
-			float angle = Mathf.Atan((linar.GetPosition(i).y - linar.GetPosition(i - 1).y) / (linar.GetPosition(i).x - linar.GetPosition(i - 1).x));
+			float angle = Mathf.Atan((line.GetPosition(i).y - line.GetPosition(i - 1).y) / (line.GetPosition(i).x - line.GetPosition(i - 1).x));
 			angle = 180 * angle / Mathf.PI + 90;
 			tmpline.transform.rotation = Quaternion.Euler(0, 0, angle);
 			tmpline.name = "LineM_" + i;
@@ -674,8 +673,7 @@ public class EditController : MonoBehaviour
 		cur_lev_name = lname;
 		txt_lvl_name.text = "Level Name: " + cur_lev_name;
 
-		string newlvl = string.Empty;
-		newlvl = velik_start.transform.position.x + "|2|" + velik_start.transform.position.y + "|1|";
+		string newlvl = velik_start.transform.position.x + "|2|" + velik_start.transform.position.y + "|1|";
 
 		objData.startkoo = new LevelDStartKoo();
 		objData.startkoo.x1 = velik_start.transform.position.x;
@@ -1084,8 +1082,8 @@ public class EditController : MonoBehaviour
 
 			if (inseri == 1)
 			{
-				GameObject ttt = Resources.Load<GameObject>(cur_ins_obj);
-				GameObject tmp_inopl = Instantiate(ttt, new Vector3(p.x, p.y, -1), Quaternion.identity);
+				GameObject prefab = Resources.Load<GameObject>(cur_ins_obj);
+				GameObject tmp_inopl = Instantiate(prefab, new Vector3(p.x, p.y, -1), Quaternion.identity);
 				// Prefabs loaded from "PO/..." are renamed to their bare prefab name, because
 				// save_l stores that name and load_lev reloads it from "PO/" + name.
 				if (cur_ins_obj.Length > 3 && cur_ins_obj.Substring(0, 3) == "PO/")
@@ -1111,23 +1109,23 @@ public class EditController : MonoBehaviour
 
 			if (go != null)
 			{
-				string gotag = go.name;
+				string goname = go.name;
 
 				// A click on the outline still being drawn does not count as a hit on an object.
 				// It falls through and adds a new vertex instead.
-				bool same_mesh = kol_line > 0 && gotag == tmpGO.name;
+				bool same_mesh = kol_line > 0 && goname == tmpGO.name;
 
-				if (!same_mesh && gotag != string.Empty)
+				if (!same_mesh && goname != string.Empty)
 				{
-					if (gotag.Length > 5)
+					if (goname.Length > 5)
 					{
-						if (gotag.Substring(0, 5) == "LineM")
+						if (goname.Substring(0, 5) == "LineM")
 						{
 							int num = 0;
 							// Edge handles are named "LineM_i", where i is the index of the
 							// segment's end point. Inserting at i puts the new vertex between
 							// points i-1 and i.
-							int.TryParse(gotag.Substring(6), out num);
+							int.TryParse(goname.Substring(6), out num);
 							add_point(num, p);
 						}
 					}
@@ -1135,7 +1133,7 @@ public class EditController : MonoBehaviour
 					// The && binds tighter than ||, so the name prefix check applies only to the
 					// first alternative. Any object tagged PO or exit is draggable whatever its
 					// name is.
-					if (gotag.Length > 5 && gotag.Substring(0, 5) == "VInop" || go.tag == "PO" || go.tag == "exit")
+					if (goname.Length > 5 && goname.Substring(0, 5) == "VInop" || go.tag == "PO" || go.tag == "exit")
 					{
 						inopl_num = 1;
 						inopl_cur = go;
@@ -1148,7 +1146,7 @@ public class EditController : MonoBehaviour
 						st_y = p.y;
 					}
 
-					if (gotag == "Velik_Start")
+					if (goname == "Velik_Start")
 					{
 						velik_move = 1;
 						st_x = p.x;
@@ -1156,9 +1154,9 @@ public class EditController : MonoBehaviour
 					}
 
 
-					if (gotag.Length > 3)
+					if (goname.Length > 3)
 					{
-						if (gotag.Substring(0, 4) == "Mesh")
+						if (goname.Substring(0, 4) == "Mesh")
 						{
 							Debug.Log("Меш ");
 
@@ -1167,18 +1165,18 @@ public class EditController : MonoBehaviour
 								Select_mesh(go);
 							}
 
-							if (kol_line == 0 && mesh_cur != string.Empty && mesh_cur != gotag)
+							if (kol_line == 0 && mesh_cur != string.Empty && mesh_cur != goname)
 							{
 								DeSelcet_mesh();
 								Select_mesh(go);
 							}
 
-							if (kol_line == 0 && gotag == mesh_cur)
+							if (kol_line == 0 && goname == mesh_cur)
 							{
 
 								// poly_num takes the index after "Mesh_", so "Mesh_3" gives 3. If
 								// the parse fails it becomes 0.
-								int.TryParse(gotag.Substring(5), out poly_num);
+								int.TryParse(goname.Substring(5), out poly_num);
 								poly_cur = go;
 								st_x = p.x;
 								st_y = p.y;
@@ -1187,12 +1185,12 @@ public class EditController : MonoBehaviour
 						}
 					}
 
-					if (gotag.Length > 7)
+					if (goname.Length > 7)
 					{
-						if (gotag.Substring(0, 7) == "Tochka_")
+						if (goname.Substring(0, 7) == "Tochka_")
 						{
-							Debug.Log("Точка " + gotag.Substring(7));
-							int.TryParse(gotag.Substring(7), out tochka_num);
+							Debug.Log("Точка " + goname.Substring(7));
+							int.TryParse(goname.Substring(7), out tochka_num);
 							tochka_cur = go;
 						}
 					}
@@ -1224,8 +1222,8 @@ public class EditController : MonoBehaviour
 				conv_type = 0;
 				fmp = p;
 				tmpGO = new GameObject();
-				GameObject[] alll = GameObject.FindGameObjectsWithTag("NMesh");
-				int kk = alll.Length;
+				GameObject[] meshes = GameObject.FindGameObjectsWithTag("NMesh");
+				int kk = meshes.Length;
 				while (GameObject.Find("Mesh_" + kk) != null) { kk++; }
 
 				tmpGO.tag = "NMesh";
@@ -1244,9 +1242,6 @@ public class EditController : MonoBehaviour
 
 
 				float lw = maincamera.GetComponent<Camera>().orthographicSize * 0.05f / 8;
-				// The object created with new here is replaced at once by the component that
-				// AddComponent returns.
-				line = new LineRenderer();
 				line = tmpGO.AddComponent<LineRenderer>();
 				line.positionCount = 0;
 				line.startWidth = lw;
