@@ -35,7 +35,7 @@ public class BestTimesLocalShow : MonoBehaviour {
 		// Panel height grows with the row count so the scroll area fits all rows.
 		panel1.sizeDelta = new Vector2(panel1.sizeDelta.x, h*ldbt.Length);
 		for (int i = 0; i < ldbt.Length; i++) {
-						GameObject item = Instantiate (but_prefab) as GameObject;//создаем префаб
+						GameObject item = Instantiate (but_prefab);//создаем префаб
 						Color bgcolor = new Color(0.3f,0.4f,0.6f,0.3f);
 						if(ldbt[i].bt==timen){
 							item.gameObject.GetComponent<Image>().color=bgcolor;
@@ -63,13 +63,13 @@ public class BestTimesLocalShow : MonoBehaviour {
 		h = w/20;
 		panel1.sizeDelta = new Vector2(panel1.sizeDelta.x, h*wwwbt.wwwbts.Length);
 		for (int i = 0; i < wwwbt.wwwbts.Length; i++) {
-			GameObject item = Instantiate (but_prefab) as GameObject;//создаем префаб
+			GameObject item = Instantiate (but_prefab);//создаем префаб
 			Color bgcolor = new Color(0.3f,0.4f,0.6f,0.3f);
 			if(uid==wwwbt.wwwbts[i].uid){
 				item.gameObject.GetComponent<Image>().color=bgcolor;
 			}
 			item.transform.SetParent (contentpanel);
-			item.GetComponent<BestTimesLocalItem>().img.GetComponent<Image>().sprite=Resources.Load<Sprite> ("flags/"+wwwbt.wwwbts[i].country) as Sprite;
+			item.GetComponent<BestTimesLocalItem>().img.GetComponent<Image>().sprite=Resources.Load<Sprite> ("flags/"+wwwbt.wwwbts[i].country);
 			item.GetComponent<BestTimesLocalItem>().login.text=wwwbt.wwwbts[i].name;
 			item.GetComponent<BestTimesLocalItem>().number.text=(i+1).ToString();
 			// Online times are scaled by 1000 before formatting.

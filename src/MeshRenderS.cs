@@ -69,8 +69,8 @@ public class MeshRenderS : MonoBehaviour
             {
                 // Each handle is placed at its vertex plus the object's position, and rotation and
                 // scale are ignored.
-                GameObject instks = Instantiate(tochka, new Vector3(v3[a].x + gameObject.transform.position.x, v3[a].y + gameObject.transform.position.y, v3[a].z + gameObject.transform.position.z), Quaternion.identity) as GameObject;
-                TochkaEdit te = (TochkaEdit)instks.GetComponent(typeof(TochkaEdit));
+                GameObject krug = Instantiate(tochka, new Vector3(v3[a].x + gameObject.transform.position.x, v3[a].y + gameObject.transform.position.y, v3[a].z + gameObject.transform.position.z), Quaternion.identity);
+                TochkaEdit te = (TochkaEdit)krug.GetComponent(typeof(TochkaEdit));
                 te.vert_number = a;
                 te.thi = gameObject;
             }

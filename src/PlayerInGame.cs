@@ -17,11 +17,11 @@ public class PlayerInGame : MonoBehaviour {
 			gameController = gameControllerObject.GetComponent<GameInGame>();
 		}
 	}
-	void OnCollisionEnter2D(Collision2D collisio)
+	void OnCollisionEnter2D(Collision2D collision)
     {
 		// The exit is matched by GameObject name, so renaming it in the scene disables this
 		// branch.
-		if(collisio.gameObject.name == "exit")
+		if(collision.gameObject.name == "exit")
         {
 			GameObject gameControl = GameObject.FindGameObjectWithTag("GameController");
 			gameControl.GetComponent<GameInGame>().save_start_pos();
