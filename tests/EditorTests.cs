@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>The level editor, scene Edit: jobs E1 to E7 and the rules they rest on.</summary>
+/// <summary>The level editor, scene Edit: its jobs and the rules they rest on.</summary>
 public class EditorTests
 {
     /// <summary>The screen point of a world point while the camera stands at the origin with size 8.</summary>

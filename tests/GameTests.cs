@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>The game, scene lev2: jobs G1 to G10 and the rules they rest on.</summary>
+/// <summary>The game, scene lev2: its jobs and the rules they rest on.</summary>
 public class GameTests
 {
     /// <summary>Level 1 opened and played to the end: both aliens, then the portal.</summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>The first prototype, scene uny: jobs P1 to P6 and the rules they rest on.</summary>
+/// <summary>The first prototype, scene uny: its jobs and the rules they rest on.</summary>
 public class PrototypeTests
 {
     static Rigidbody2D Wheel => Get<Rigidbody2D>("koleso_r");
