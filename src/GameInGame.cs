@@ -107,8 +107,7 @@ public class GameInGame : MonoBehaviour {
         dui = SystemInfo.deviceUniqueIdentifier;
         yourname.onEndEdit.AddListener(delegate { EndName(yourname); });
 
-        if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer
-            )
+        if (mobile_platform())
         {
             folderPath = Application.persistentDataPath;
         }
@@ -118,7 +117,7 @@ public class GameInGame : MonoBehaviour {
         }
 
         //Если запуск с андроида или айфона создаем
-        if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
+        if (mobile_platform())
         {
             string folderPath1 = folderPath + "/StreamingAssets/";
 
@@ -203,6 +202,12 @@ public class GameInGame : MonoBehaviour {
 }
 
     
+
+    /// <summary>Android and iPhone keep settings and levels in the persistent folder.</summary>
+    bool mobile_platform()
+    {
+        return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
+    }
 
     private void NewGame()
     {
@@ -412,10 +417,10 @@ public class GameInGame : MonoBehaviour {
     {
         string filePath = folderPath + "/StreamingAssets/Levels/" + namelev + ".levj";
 
-        if (File.Exists(filePath) || (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer))
+        if (File.Exists(filePath) || mobile_platform())
             {
                 string fileData;
-                if ((Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) && !File.Exists(filePath))
+                if (mobile_platform() && !File.Exists(filePath))
                 {
                     BetterStreamingAssets.Initialize();
                     fileData = BetterStreamingAssets.ReadAllText("/Levels/" + namelev +".levj");
@@ -426,7 +431,7 @@ public class GameInGame : MonoBehaviour {
                 }
                 ld = JsonUtility.FromJson<LevelData>(fileData);
 
-                if ((Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) && !File.Exists(filePath))
+                if (mobile_platform() && !File.Exists(filePath))
                 {
                     ld.besttimes = new LevelDBestTimes[0];
                 }
